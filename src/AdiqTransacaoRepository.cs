@@ -1,3 +1,4 @@
+using Dapper;
 using ObroLor.Backoffice.Business.Contracts;
 using ObroLor.Backoffice.Business.Entities;
 using System;
@@ -15,9 +16,29 @@ namespace ObroLor.Backoffice.Data.Repository
             {
                 try
                 {
-                    string sql = @"";
+                    adiqTransacao.AdiqTransacao_Id = conn.ExecuteScalar<decimal>("SELECT SEQ_ADIQTRANSACAO.NEXTVAL FROM DUAL");
+
+                    string sql = @"INSERT INTO ADIQTRANSACAO (ADIQTRANSACAO_ID, IDTRANSACAO, MEIOPAGAMENTO, DATAHORA, BANDEIRA, NSU, CARTAO, NOMEPAGADOR,
+                                                             VALBRUTO, VALLIQUIDO, VALTAXA, DATAHORAREG, CONCILIADO, ATMTRANSACAO_ID, RECARGA_ID)
+                                   VALUES (:adiqTransacao_Id, :idTransacao, :meioPagamento, :dataHora, :bandeira, :nsu, :cartao, :nomePagador,
+                                           :valBruto, :valLiquido, :valTaxa, :dataHoraReg, :conciliado, :atmTransacao_Id, :recarga_Id)";
                     conn.Execute(sql, new
                     {
+                        adiqTransacao_Id = adiqTransacao.AdiqTransacao_Id,
+                        idTransacao = adiqTransacao.IdTransacao,
+                        meioPagamento = adiqTransacao.MeioPagamento,
+                        dataHora = adiqTransacao.DataHora,
+                        bandeira = adiqTransacao.Bandeira,
+                        nsu = adiqTransacao.Nsu,
+                        cartao = adiqTransacao.Cartao,
+                        nomePagador = adiqTransacao.NomePagador,
+                        valBruto = adiqTransacao.ValBruto,
+                        valLiquido = adiqTransacao.ValLiquido,
+                        valTaxa = adiqTransacao.ValTaxa,
+                        dataHoraReg = adiqTransacao.DataHoraReg,
+                        conciliado = adiqTransacao.Conciliado,
+                        atmTransacao_Id = adiqTransacao.AtmTransacao_Id,
+                        recarga_Id = adiqTransacao.Recarga_Id
                     });
                 }
                 catch (Exception e)
@@ -66,8 +87,8 @@ namespace ObroLor.Backoffice.Data.Repository
                               AND CONCILIADO IN({param})");
 
 
-                    // Resolves to Dapper's Query here, since AdiqTransacaoRepository does not
-                    // import Dapper but shares the Data namespace with DapperInterceptor.
+                    // Resolves to DapperInterceptor's Query, which the enclosing Data namespace
+                    // brings in ahead of Dapper's.
                     var retorno = conn.Query<AdiqTransacao>(sql.ToString(), new { dataIni, dataFin });
 
                     // Runs on the buffered list, so it does not query again.

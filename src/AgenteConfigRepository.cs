@@ -1,4 +1,3 @@
-using ControleAcesso.AccessControl;
 using ObroLor.Backoffice.Business.Contracts;
 using ObroLor.Backoffice.Business.Entities;
 using System;

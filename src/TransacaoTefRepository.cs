@@ -4,7 +4,6 @@ using System.Data;
 using Dapper;
 using ObroLor.Backoffice.Business.Contracts;
 using ObroLor.Backoffice.Business.Entities;
-using ObroLor.Backoffice.Data.Connection;
 
 namespace ObroLor.Backoffice.Data.Repository
 {
