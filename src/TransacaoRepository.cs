@@ -345,7 +345,7 @@ namespace ObroLor.Backoffice.Data.Repository
                     ValBoleto = t.ValBoleto,
                     ValTransacao = t.ValTransacao,
                     MeioPagamento = (t.ValDin > 0 ? MeioPagamento.Dinheiro : (t.ValDeb > 0 ? MeioPagamento.Debito : (t.ValCred > 0 ? MeioPagamento.Credito : (t.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto)))),
-                    MeioPagamentoDesc = ((int)t.ValDin > 0 ? MeioPagamento.Dinheiro : (t.ValDeb > 0 ? MeioPagamento.Debito : (t.ValCred > 0 ? MeioPagamento.Credito : (t.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto)))).GetDescription(),
+                    MeioPagamentoDesc = (t.ValDin > 0 ? MeioPagamento.Dinheiro : (t.ValDeb > 0 ? MeioPagamento.Debito : (t.ValCred > 0 ? MeioPagamento.Credito : (t.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto)))).GetDescription(),
                     Tipo = t.Tipo,
                     TipoDesc = ((TransacaoTipo)t.Tipo).GetDescription(),
                     Situacao = t.Situacao,
@@ -502,7 +502,7 @@ namespace ObroLor.Backoffice.Data.Repository
                     // There is no boleto column here, so pix is the fallback when cash, debit and
                     // credit are all zero.
                     entity.MeioPagamento = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix)));
-                    entity.MeioPagamentoDesc = ((int)entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix))).GetDescription();
+                    entity.MeioPagamentoDesc = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix))).GetDescription();
                     entity.TipoDesc = ((TransacaoTipo)entity.Tipo).GetDescription();
                     entity.SituacaoDesc = ((TransacaoSituacao)entity.Situacao).GetDescription();
                 }
@@ -665,7 +665,7 @@ namespace ObroLor.Backoffice.Data.Repository
                     entity.TipoDispDesc = ((DispositivoTipo)entity.TipoDisp).GetDescription();
                     // The fallback is pix, so an app row paid by boleto reports pix here.
                     entity.MeioPagamento = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix)));
-                    entity.MeioPagamentoDesc = ((int)entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix))).GetDescription();
+                    entity.MeioPagamentoDesc = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix))).GetDescription();
                     entity.TipoDesc = ((TransacaoTipo)entity.Tipo).GetDescription();
                     entity.SituacaoDesc = ((TransacaoSituacao)entity.Situacao).GetDescription();
                 }

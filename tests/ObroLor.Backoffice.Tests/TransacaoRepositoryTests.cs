@@ -69,13 +69,13 @@ namespace ObroLor.Backoffice.Tests
         [Fact]
         public void RelatorioJuntaQuiosqueEAppEFiltraPorCanalComDescricoes()
         {
-            TransacoesCT quiosque = Vendas.Quiosque(valDin: 10, valCred: 5);
+            TransacoesCT quiosque = Vendas.Quiosque(valDin: 0.5m, valCred: 5);
             decimal app = Vendas.App(1, 30);
 
             List<TransacoesCT> todos = Vendas.Relatorio();
             TransacoesCT q = todos.Linha(1, quiosque.Transacao_Id);
             Assert.Equal(new[] { "Terminal", "Terminal de Autoatendimento", "Dinheiro", "Recarga", "Concluída" }, new[] { q.CanalDesc, q.TipoDispDesc, q.MeioPagamentoDesc, q.TipoDesc, q.SituacaoDesc });
-            Assert.Equal(new object[] { 15m, quiosque.Transacao_Id + quiosque.NumeroCt }, new object[] { q.ValTransacao, q.Transacao_Ct_Id });
+            Assert.Equal(new object[] { 5.5m, quiosque.Transacao_Id + quiosque.NumeroCt }, new object[] { q.ValTransacao, q.Transacao_Ct_Id });
             TransacoesCT a = todos.Linha(2, app);
             Assert.Equal(new object[] { "Aplicativo", a.Dispositivo_Id.ToString(), "Boleto", "Recarga", "Concluída", 30m }, new object[] { a.CanalDesc, a.TipoDispDesc, a.MeioPagamentoDesc, a.TipoDesc, a.SituacaoDesc, a.ValBoleto });
 
@@ -142,10 +142,10 @@ namespace ObroLor.Backoffice.Tests
         [Fact]
         public void RegistraTransacaoDeQuiosqueComCartaoELeDeVolta()
         {
-            TransacoesCT gravada = Vendas.Quiosque(valDeb: 20);
+            TransacoesCT gravada = Vendas.Quiosque(valDin: 0.5m, valDeb: 20);
             TransacoesCT lida = new TransacaoRepository().Obter(gravada.Transacao_Id);
 
-            Assert.Equal(new object[] { gravada.Dispositivo_Id, gravada.Agente_Id, gravada.Data, 20m, gravada.NumeroCt, 1m, "Débito", "Terminal de Autoatendimento", 0 },
+            Assert.Equal(new object[] { gravada.Dispositivo_Id, gravada.Agente_Id, gravada.Data, 20.5m, gravada.NumeroCt, 1m, "Dinheiro", "Terminal de Autoatendimento", 0 },
                 new object[] { lida.Dispositivo_Id, lida.Agente_Id, lida.Data, lida.ValTransacao, lida.NumeroCt, lida.ValCt, lida.MeioPagamentoDesc, lida.TipoDispDesc, lida.Reembolsado });
         }
 
