@@ -31,8 +31,7 @@ namespace ObroLor.Backoffice.Tests
 
         private static void Transacao(decimal atmId, DateTime data)
         {
-            decimal id = Banco.ProximoId("ATMTRANSACAO", "ATMTRANSACAO_ID");
-            Banco.Executar("INSERT INTO ATMTRANSACAO (ATMTRANSACAO_ID, ATM_ID, DATA) VALUES (:id, :atmId, :data)", new { id, atmId, data });
+            new TransacaoRepository().Incluir(new TransacoesCT { Dispositivo_Id = atmId, Data = data, NumeroCt = "CT" });
         }
     }
 }
