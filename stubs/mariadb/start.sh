@@ -45,7 +45,7 @@ install -d -o mysql -g mysql "$RUNDIR"
 #    otherwise (such as the distribution's own, on its own data dir) is shut down for ours.
 if server_answers
 then
-    settings="$(as_root -N -B -e "SELECT CONCAT(@@lower_case_table_names, ' ', @@port, ' ', IF(@@sql_mode LIKE '%ORACLE%', 'oracle', 'other'))")"
+    settings="$(as_root -N -B -e "SELECT CONCAT(@@lower_case_table_names, ' ', @@port, ' ', IF(@@sql_mode LIKE '%ORACLE%' AND @@sql_mode LIKE '%EMPTY_STRING_IS_NULL%' AND @@sql_mode LIKE '%STRICT_TRANS_TABLES%', 'oracle', 'other'))")"
     if [ "$settings" != "1 3306 oracle" ]
     then
         echo "A MariaDB server with other settings ($settings) answers on $SOCKET: shutting it down."

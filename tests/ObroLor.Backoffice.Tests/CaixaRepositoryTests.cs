@@ -48,6 +48,7 @@ namespace ObroLor.Backoffice.Tests
             Assert.Equal(new[] { c[1], c[0] }, ids(null, u[0].Usuario_Id + "," + u[1].Usuario_Id, null));
             Assert.Equal(new[] { c[2], c[0] }, ids(null, null, 0));
             Assert.Equal(new[] { c[1] }, ids(null, null, 1));
+            Assert.Equal(ids(null, null, null), ids("", "", null));
         }
 
         public static decimal Caixa(Agentes agente, AgenteUsuarios usuario, Dispositivos pos, DateTime abertura, DateTime? fechamento = null)
