@@ -168,8 +168,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
             try
             {
-                string query = "SELECT COALESCE(MAX(AGENTE_ID),0) + 1 as Proximo_Id       " +
-                               "       FROM   RECPOS_AGENTE ";
+                string query = "SELECT RECPOS_AGENTE_ID.NEXTVAL as Proximo_Id FROM DUAL";
 
                 IEnumerable<Sequencia> data = DapperInterceptor.Query<Sequencia>(connection, query, null);
 

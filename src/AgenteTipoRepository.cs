@@ -19,8 +19,8 @@ namespace ObroLor.Backoffice.Data.Repository
             {
                 try
                 {
-                    // The id is read from another connection as MAX+1. Concurrent inserts can
-                    // compute the same value.
+                    // The id is drawn from the RECPOS_AGENTETIPO_ID sequence, so concurrent inserts
+                    // never share one.
                     agenteTipo.AgenteTipo_Id = ObterProximoId();
 
                     // Parameter names are case-sensitive in the anonymous object, so agenteTipo_Id
@@ -117,9 +117,7 @@ namespace ObroLor.Backoffice.Data.Repository
             {
                 try
                 {
-                    // Empty table yields 1 through COALESCE; otherwise one more than the highest
-                    // id, e.g. 5 when the largest is 4.
-                    string sql = "SELECT COALESCE(MAX(AGENTETIPO_ID),0) + 1 as Proximo_Id FROM RECPOS_AGENTETIPO ";
+                    string sql = "SELECT RECPOS_AGENTETIPO_ID.NEXTVAL as Proximo_Id FROM DUAL";
                     return DapperInterceptor.Query<Sequencia>(connection, sql, null).First().Proximo_Id;
                 }
                 catch (Exception ex)

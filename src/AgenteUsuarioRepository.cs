@@ -298,8 +298,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
             try
             {
-                string query = "SELECT COALESCE(MAX(U.USUARIO_ID),0) + 1 as Proximo_Id       " +
-                               "       FROM   RECPOS_USUARIO U ";
+                string query = "SELECT RECPOS_USUARIO_ID.NEXTVAL as Proximo_Id FROM DUAL";
 
                 IEnumerable<Sequencia> data = DapperInterceptor.Query<Sequencia>(connection, query, null);
 

@@ -96,12 +96,10 @@ namespace ObroLor.Backoffice.Data.Repository
                     }                    
                 }
 
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    throw new Exception(ex.Message);
                 }
-                // Errors above are swallowed, so the caller gets no signal when the insert does
-                // not happen.
                 conn.Close();
             }
         }

@@ -21,9 +21,8 @@ namespace ObroLor.Backoffice.Data.Repository
         {
             using (var connection = ObterConexao())
             {
-                // The id comes from a separate connection reading MAX(ATM_ID)+1, not from the
-                // insert itself. Two inserts running at once can read the same value; then the
-                // second insert collides or duplicates, depending on the table's key.
+                // The id is drawn from the SEQ_ATM sequence, so two inserts running at once never
+                // share one.
                 dispositivo.Dispositivo_Id = ObterProximoId();
 
                 StringBuilder sql = new StringBuilder();
@@ -374,15 +373,13 @@ namespace ObroLor.Backoffice.Data.Repository
         }
 
         /// <summary>
-        /// Derives the next id as the largest existing ATM_ID plus one. On an empty table COALESCE
-        /// turns the null MAX into 0, giving 1. With ids 3 and 7 it gives 8, so gaps are never
-        /// filled.
+        /// Draws the next value of SEQ_ATM; ids are never reused, so gaps are never filled.
         /// </summary>
         private decimal ObterProximoId()
         {
             using (var connection = ObterConexao())
             {
-                string sql = "SELECT COALESCE(MAX(ATM_ID),0) + 1 as Proximo_Id FROM ATM";
+                string sql = "SELECT SEQ_ATM.NEXTVAL as Proximo_Id FROM DUAL";
                 return connection.QueryFirst<Sequencia>(sql).Proximo_Id;
             }
         }

@@ -542,7 +542,8 @@ namespace ObroLor.Backoffice.Data.Repository
 
         #region Cancelar
         /// <summary>
-        /// Marks a kiosk transaction with the Erro status. App recharges are not affected.
+        /// Marks a kiosk transaction with the Erro status and keeps the reason in ERRO. App
+        /// recharges are not affected.
         /// </summary>
         public void Cancelar(decimal transacaoId, string motivo)
         {
@@ -551,10 +552,10 @@ namespace ObroLor.Backoffice.Data.Repository
             {
                 int situacaoErro = (int)TransacaoSituacao.Erro;
                 StringBuilder query = new StringBuilder();
-                query.Append(" UPDATE ATMTRANSACAO SET SITUACAO = :situacaoErro ");
+                query.Append(" UPDATE ATMTRANSACAO SET SITUACAO = :situacaoErro, ERRO = :motivo ");
                 query.Append(" WHERE ATMTRANSACAO_ID = :transacaoId");
 
-                DapperInterceptor.Execute(conexao, query.ToString(), new { transacaoId, situacaoErro });
+                DapperInterceptor.Execute(conexao, query.ToString(), new { transacaoId, situacaoErro, motivo });
             }
             finally
             {
@@ -663,9 +664,8 @@ namespace ObroLor.Backoffice.Data.Repository
                 if (entity != null)
                 {
                     entity.TipoDispDesc = ((DispositivoTipo)entity.TipoDisp).GetDescription();
-                    // The fallback is pix, so an app row paid by boleto reports pix here.
-                    entity.MeioPagamento = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix)));
-                    entity.MeioPagamentoDesc = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix))).GetDescription();
+                    entity.MeioPagamento = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : (entity.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto))));
+                    entity.MeioPagamentoDesc = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : (entity.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto)))).GetDescription();
                     entity.TipoDesc = ((TransacaoTipo)entity.Tipo).GetDescription();
                     entity.SituacaoDesc = ((TransacaoSituacao)entity.Situacao).GetDescription();
                 }

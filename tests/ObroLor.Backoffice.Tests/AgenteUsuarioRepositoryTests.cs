@@ -1,6 +1,8 @@
 using ObroLor.Backoffice.Business.Entities;
 using ObroLor.Backoffice.Data.Repository;
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ObroLor.Backoffice.Tests
@@ -33,6 +35,16 @@ namespace ObroLor.Backoffice.Tests
 
             repositorio.Excluir(usuario);
             Assert.Null(repositorio.Obter((int)usuario.Usuario_Id));
+        }
+
+        [Fact]
+        public void UsuariosRegistradosAoMesmoTempoTemIdsDistintos()
+        {
+            Agentes agente = Cenario.Agente("Posto Sul");
+            AgenteUsuarios[] usuarios = new AgenteUsuarios[20];
+            Parallel.For(0, usuarios.Length, i => usuarios[i] = Cenario.Usuario(agente.Agente_Id, "Operador " + i));
+
+            Assert.Equal(usuarios.Select(u => u.Usuario_Id).OrderBy(id => id), new AgenteUsuarioRepository().ObterByAgente((int)agente.Agente_Id).Select(u => u.Usuario_Id).OrderBy(id => id));
         }
 
         [Fact]

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Data.OracleClient;
 using Xunit;
 
-// The tests share one database and several repositories take MAX+1 ids, so they run one at a time.
+// The tests share one database, so they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ObroLor.Backoffice.Tests

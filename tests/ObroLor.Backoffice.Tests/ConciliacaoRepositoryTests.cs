@@ -50,5 +50,14 @@ namespace ObroLor.Backoffice.Tests
             Assert.Equal(1, recarga.Conciliado);
             Assert.Equal(9m, recarga.Recarga_Id);
         }
+
+        [Fact]
+        public void ErroDoBancoAoImportarChegaAoChamadorENadaFicaGravado()
+        {
+            Conciliacoes c = new Conciliacoes { Id = DateTime.Now.Ticks, MeioPagamento = "Pix", DataHora = Dia, Nsu = 1, NomePagador = new string('B', 101), ValorBruto = 10m, ValorLiquido = 9m };
+
+            Assert.Contains("NOMEPAGADOR", Assert.ThrowsAny<Exception>(() => new ConciliacaoRepository().AdicionarAdiq(c, null, null)).Message);
+            Assert.Equal(0, Banco.Valor<int>("SELECT COUNT(*) FROM ADIQTRANSACAO WHERE IDTRANSACAO = :id", new { id = c.Id.ToString() }));
+        }
     }
 }

@@ -170,6 +170,10 @@ namespace ObroLor.Backoffice.Tests
             Assert.Equal(new object[] { 1, quiosque, 1, 0.2m, 2, app, 1, 0.3m }, Vendas.Conciliada(idQuiosque).Concat(Vendas.Conciliada(idApp)));
             Assert.True(repositorio.ByIdTransacaoAdiq(idQuiosque) && repositorio.ByIdTransacaoAdiq(idApp) && !repositorio.ByIdTransacaoAdiq("nenhum"));
             Assert.Null(repositorio.ObterByIdTransacaoAdiq("nenhum"));
+
+            string idBoleto = Guid.NewGuid().ToString();
+            new TransacaoAppPixRepository().Conciliar(Vendas.App(1, 9), idBoleto, 0.4m);
+            Assert.Equal("Boleto", repositorio.ObterByIdTransacaoAdiq(idBoleto).MeioPagamentoDesc);
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace ObroLor.Backoffice.Business.Entities
 {
     /// <summary>
-    /// Next value of a sequence or of a MAX+1.
+    /// Next value of a sequence.
     /// </summary>
     public class Sequencia
     {
