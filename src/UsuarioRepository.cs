@@ -135,9 +135,9 @@ namespace ObroLor.Backoffice.Data.Repository
                     transacao = Conexao.BeginTransaction();
 
                     DsUSUARIO.USUARIODataTable dt = new DsUSUARIO.USUARIODataTable();
-                    dt.AddUSUARIORow((decimal)usuario.IdUsuario, usuario.Login, usuario.NomeCompleto, usuario.Senha, (decimal)usuario.Situacao, (decimal)usuario.AltSenhaPrxLogin, (decimal)usuario.TipoAcesso, usuario.CPF, usuario.Email, null);
+                    dt.AddUSUARIORow(usuario.IdUsuario, usuario.Login, usuario.NomeCompleto, usuario.Senha, usuario.Situacao, usuario.AltSenhaPrxLogin, usuario.TipoAcesso, usuario.CPF, usuario.Email, null);
 
-                    Utilitarios.Gravar(null, (DataRow)dt[0], AcoesPagina.Alterar, Conexao, transacao);
+                    Utilitarios.Gravar(null, dt[0], AcoesPagina.Alterar, Conexao, transacao);
 
                     transacao.Commit();
                 }
