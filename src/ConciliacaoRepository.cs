@@ -20,14 +20,14 @@ namespace ObroLor.Backoffice.Data.Repository
                 {
                     //Verificar antes de inserir se a transação já foi inserida
                     StringBuilder sql = new StringBuilder();
-                    sql.AppendFormat($"SELECT COUNT(*) AS QTDE FROM ADIQTRANSACAO WHERE IDTRANSACAO = :idtransacao");
+                    sql.AppendFormat("SELECT COUNT(*) AS QTDE FROM ADIQTRANSACAO WHERE IDTRANSACAO = :idtransacao");
 
                     // The count check and the insert are separate statements with no transaction
                     // around them.
                     if (conn.ExecuteScalar<int>(sql.ToString(), new { idtransacao = conciliacao.Id.ToString() }) == 0)
                     {
                         sql.Clear();
-                        sql.AppendFormat($"SELECT SEQ_ADIQTRANSACAO.NEXTVAL FROM DUAL");
+                        sql.AppendFormat("SELECT SEQ_ADIQTRANSACAO.NEXTVAL FROM DUAL");
                         // Id taken from the sequence first so it can be bound with the other
                         // values.
                         decimal idAdiqTransacao = conn.ExecuteScalar<decimal>(sql.ToString());
@@ -79,14 +79,14 @@ namespace ObroLor.Backoffice.Data.Repository
                         {
                             idAdiqTransacao,
                             Id = conciliacao.Id.ToString(),
-                            MeioPagamento = conciliacao.MeioPagamento?.ToString(),
-                            DataHora = Convert.ToDateTime(conciliacao.DataHora),
-                            Bandeira = conciliacao.Bandeira?.ToString(),
+                            MeioPagamento = conciliacao.MeioPagamento,
+                            DataHora = conciliacao.DataHora,
+                            Bandeira = conciliacao.Bandeira,
                             Nsu = conciliacao.Nsu.ToString(),
-                            CartaoMask = conciliacao.CartaoMask?.ToString(),
-                            NomePagador = conciliacao.NomePagador?.ToString(),
-                            ValorBruto = Convert.ToDecimal(conciliacao.ValorBruto),
-                            ValorLiquido = Convert.ToDecimal(conciliacao.ValorLiquido),
+                            CartaoMask = conciliacao.CartaoMask,
+                            NomePagador = conciliacao.NomePagador,
+                            ValorBruto = conciliacao.ValorBruto,
+                            ValorLiquido = conciliacao.ValorLiquido,
                             ValorTaxa = valTaxa,
                             DataHoraReg = dthr,
                             conciliado = conc,
