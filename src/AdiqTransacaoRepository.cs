@@ -91,9 +91,6 @@ namespace ObroLor.Backoffice.Data.Repository
                     // brings in ahead of Dapper's.
                     var retorno = conn.Query<AdiqTransacao>(sql.ToString(), new { dataIni, dataFin });
 
-                    // Runs on the buffered list, so it does not query again.
-                    int qtd = retorno.Count();
-
                     // The projection is lazy but reads only the buffered list, so enumerating
                     // after the connection is closed still works.
                     return retorno.Select(t => new AdiqTransacao {

@@ -145,8 +145,9 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // ValorD is stored negative and ValorC positive, so summing both gives the net; a
                 // DC value other than "C" or "D" sets both to 0. Example: debit 50 gives ValorD
-                // -50, ValorC 0.
-                var resultado = conexao.Query<Movimentos>(sSQL.ToString(), new
+                // -50, ValorC 0. The Select is lazy and runs only when the caller enumerates the
+                // result.
+                return conexao.Query<Movimentos>(sSQL.ToString(), new
                 {
                     dataIni = dataIni,
                     dataFin = dataFin,
@@ -171,9 +172,6 @@ namespace ObroLor.Backoffice.Data.Repository
                     Consolidado = t.Consolidado,
                     Dispositivo_Id = t.Dispositivo_Id
                 });
-
-                // The Select is lazy and runs only when the caller enumerates the result.
-                return resultado;
             }
             catch (Exception ex)
             {

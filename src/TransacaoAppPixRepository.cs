@@ -50,9 +50,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // Returns null when no payment exists for the top-up; if there are several, only
                 // the first row is returned.
-                var resultado = conexao.QueryFirstOrDefault<TransacoesAppPix>(query.ToString(), new { recargaId = recargaId });
-
-                return resultado;
+                return conexao.QueryFirstOrDefault<TransacoesAppPix>(query.ToString(), new { recargaId = recargaId });
             }
             finally
             {

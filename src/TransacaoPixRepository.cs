@@ -50,9 +50,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // Null when the transaction has no instant-transfer payment; only the first row is
                 // returned if there are several.
-                var resultado = conexao.QueryFirstOrDefault<TransacoesPix>(query.ToString(), new { transacaoId = transacaoId });
-
-                return resultado;
+                return conexao.QueryFirstOrDefault<TransacoesPix>(query.ToString(), new { transacaoId = transacaoId });
             }
             finally
             {

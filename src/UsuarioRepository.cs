@@ -196,9 +196,7 @@ namespace ObroLor.Backoffice.Data.Repository
                                           IA.TIPOOBJ,
                                           IA.NOMEOBJ";
 
-                var result = conexao.Query<ItemAcesso>(sql, new { idEmpresaLogada, idUsuarioLogado, siglaModulo });
-                
-                return result;
+                return conexao.Query<ItemAcesso>(sql, new { idEmpresaLogada, idUsuarioLogado, siglaModulo });
             }
             catch (Exception ex)
             {
