@@ -387,13 +387,13 @@ namespace ObroLor.Backoffice.Data.Repository
             IDbConnection conexao = ObterConexao();
             // The transaction is opened before the id is taken, so the sequence read and both
             // inserts share the same connection and transaction.
-            IDbTransaction transactionScope = conexao.BeginTransaction();
+            IDbTransaction dbTransaction = conexao.BeginTransaction();
 
             try
             {
                 // The generated id is written back to the entity. Both inserts read it, and after
                 // a successful call the caller sees it.
-                transacao.Transacao_Id = ObterProximoId(conexao, transactionScope);
+                transacao.Transacao_Id = ObterProximoId(conexao, dbTransaction);
 
                 StringBuilder query = new StringBuilder();
 
@@ -401,22 +401,22 @@ namespace ObroLor.Backoffice.Data.Repository
                 // left to their column defaults.
                 query.Append(" INSERT INTO ATMTRANSACAO (ATMTRANSACAO_ID, ATM_ID, ATMCAIXA_ID, DATA, VALDIN, VALDEB, VALCRED, VALPIX, TIPO, SITUACAO, IDPARCEIRO, TIPODISP, AGENTE_ID, USUARIO_ID, CAIXA_ID, ERRO) VALUES ");
                 query.Append(" (:Transacao_Id, :Dispositivo_Id, :AtmCaixa_Id, :Data, :ValDin, :ValDeb, :ValCred, :ValPix, :Tipo, :Situacao, :Parceiro_Id, :TipoDisp, :Agente_Id, :Usuario_Id, :Caixa_Id, NULL)");
-                conexao.Execute(query.ToString(), transacao, transactionScope);
+                conexao.Execute(query.ToString(), transacao, dbTransaction);
 
                 query.Clear();
 
                 // Only one card row is written per call, using NumeroCt and ValCt from the entity.
                 query.Append("INSERT INTO ATMTRANSACAO_CT (ATMTRANSACAO_ID, CT_NUMERO, VALOR) VALUES (:Transacao_Id, :NumeroCt, :ValCt) ");
 
-                conexao.Execute(query.ToString(), transacao, transactionScope);
+                conexao.Execute(query.ToString(), transacao, dbTransaction);
 
-                transactionScope.Commit();
+                dbTransaction.Commit();
             }
             catch
             {
                 // On any failure both inserts are undone and the original exception is rethrown.
                 // An Oracle sequence value is not returned by rollback, so ids can have gaps.
-                transactionScope.Rollback();
+                dbTransaction.Rollback();
                 throw;
             }
             finally
