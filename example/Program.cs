@@ -5,7 +5,7 @@ using System;
 namespace ObroLor.Backoffice.Example
 {
     /// <summary>
-    /// Runs one job of the library end to end, on the database that App.config names: registers
+    /// Uses the library end to end, on the database that App.config names: registers
     /// two agent types, changes one and prints the list.
     /// </summary>
     public class Program

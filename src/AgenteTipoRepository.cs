@@ -23,8 +23,6 @@ namespace ObroLor.Backoffice.Data.Repository
                     // never share one.
                     agenteTipo.AgenteTipo_Id = ObterProximoId();
 
-                    // Parameter names are case-sensitive in the anonymous object, so agenteTipo_Id
-                    // must match the placeholder exactly.
                     DapperInterceptor.Execute(connection, "INSERT INTO RECPOS_AGENTETIPO (AGENTETIPO_ID, NOME, SITUACAO) VALUES (:agenteTipo_Id, :nome, :situacao)",
                         new { agenteTipo_Id = agenteTipo.AgenteTipo_Id, nome = agenteTipo.Nome, situacao = agenteTipo.Situacao });
                 }

@@ -37,8 +37,6 @@ namespace ObroLor.Backoffice.Data.Repository
                 // which assumes a 16-digit number.
                 strSQL.AppendLine("SUBSTR(C.NUMERO, 1, 6) || '******' || SUBSTR(C.NUMERO, 13, 4) AS NUMEROCARTAO ");
                 strSQL.AppendLine("FROM RECAPP_RECARGA T ");
-                // Each of these two lines ends without a space, so the next keyword is joined
-                // straight onto its alias; changing the text must keep the statement parseable.
                 strSQL.AppendLine("INNER JOIN RECAPP_FORMA_PAGAMENTO C ON T.FORMA_PAGAMENTO_ID = C.FORMA_PAGAMENTO_ID");
                 strSQL.AppendLine("INNER JOIN RECAPP_BANDEIRA B ON C.BANDEIRA_ID = B.BANDEIRA_ID");
                 strSQL.AppendLine("WHERE T.RECARGA_ID = :recarga_Id ");
