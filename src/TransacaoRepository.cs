@@ -502,7 +502,7 @@ namespace ObroLor.Backoffice.Data.Repository
                     // There is no boleto column here, so pix is the fallback when cash, debit and
                     // credit are all zero.
                     entity.MeioPagamento = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix)));
-                    entity.MeioPagamentoDesc = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : MeioPagamento.Pix))).GetDescription();
+                    entity.MeioPagamentoDesc = entity.MeioPagamento.GetDescription();
                     entity.TipoDesc = ((TransacaoTipo)entity.Tipo).GetDescription();
                     entity.SituacaoDesc = ((TransacaoSituacao)entity.Situacao).GetDescription();
                 }
@@ -665,7 +665,7 @@ namespace ObroLor.Backoffice.Data.Repository
                 {
                     entity.TipoDispDesc = ((DispositivoTipo)entity.TipoDisp).GetDescription();
                     entity.MeioPagamento = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : (entity.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto))));
-                    entity.MeioPagamentoDesc = (entity.ValDin > 0 ? MeioPagamento.Dinheiro : (entity.ValDeb > 0 ? MeioPagamento.Debito : (entity.ValCred > 0 ? MeioPagamento.Credito : (entity.ValPix > 0 ? MeioPagamento.Pix : MeioPagamento.Boleto)))).GetDescription();
+                    entity.MeioPagamentoDesc = entity.MeioPagamento.GetDescription();
                     entity.TipoDesc = ((TransacaoTipo)entity.Tipo).GetDescription();
                     entity.SituacaoDesc = ((TransacaoSituacao)entity.Situacao).GetDescription();
                 }
